@@ -89,7 +89,7 @@ public class TrainMasterScript : MonoBehaviour
         // test station: 0-1, 2-3 or 4-5. Random.Range with ints excludes the upper bound.
         if (Global.TESTING)
         {
-            if (Global.testStation == Global.enumStation.INTER)
+            if (Global.testStation == Global.enumStation.KEELER)
             {
                 locationIndex = Random.Range(0, 2);
             }
