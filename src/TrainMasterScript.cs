@@ -78,6 +78,18 @@ public class TrainMasterScript : MonoBehaviour
     }
 
     /// <summary>
+    /// Start: takes the number of cars chosen in the dropdown (3 to 6), builds the train and lets
+    /// the game run.
+    /// </summary>
+    public void StartButtonPressed()
+    {
+        Global.nCars = Global.MIN_CARS + dropdown.value;
+        CreateTrain();
+        FindObjectOfType<TrainScript>().AssembleTrain();
+        Global.DoNotRun = false;
+    }
+
+    /// <summary>
     /// Places the engine at a random start spot, then fills Global.Car with Global.nCars random
     /// cars. Awake must have run first so the location lists and MS are set.
     /// </summary>

@@ -69,7 +69,7 @@ public class TrainScript : MonoBehaviour
     /// <summary>
     /// Rebuilds Global.Train from the engine outward along both coupler chains, then orders it by
     /// the x of each item's south coupler, lowest first. The order is only meaningful while the
-    /// track runs along x.
+    /// track runs along x. The rebuilt train is printed.
     /// </summary>
     public void AssembleTrain()
     {
@@ -120,6 +120,7 @@ public class TrainScript : MonoBehaviour
             Global.Train.Add (Global.Temp[edge]);
             Global.Temp.RemoveAt(edge);
         }
+        DisplayTrain();
     }
 
     private void DisplayTrain()

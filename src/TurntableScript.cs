@@ -107,7 +107,6 @@ public class TurntableScript : MonoBehaviour
                     else 
                     {
                         Global.Car[triggers[0].iCar].rb.mass = locoMass;
-                        Global.Car[triggers[0].iCar].south = !Global.Car[triggers[0].iCar].south;
                         Global.TurnCar (triggers[0].iCar);
                     }
                     // Movement blocked in SetReady is released only after the turn completes.
