@@ -1,5 +1,5 @@
-// Stands in for Unity's UI: each control keeps its value for the host to set and show. There is no
-// event system: the host calls what a control's events are wired to.
+// Stands in for the Unity engine's UI: each control keeps its value for the host to set and show.
+// There is no event system: the host calls what a control's events are wired to.
 namespace UnityEngine.UI
 {
     public class Image : Behaviour
