@@ -97,7 +97,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Transform transform { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -201,7 +200,6 @@ namespace UnityEngine
                 {
                     nearest = enter;
                     hit.transform = box.transform;
-                    hit.distance = enter;
                 }
             }
             return hit.transform != null;
