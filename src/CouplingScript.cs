@@ -27,9 +27,10 @@ public class CouplingScript : MonoBehaviour
             GameObject other = null;
             for (int i = 0; i <= Global.nCars && other == null; i++)
             {
-                if (i != CS.index && Vector3.Distance(GetCoupler(i, !south).transform.position, coupler.transform.position) < COUPLING_DISTANCE)
+                GameObject near = GetCoupler(i, !south);
+                if (i != CS.index && Vector3.Distance(near.transform.position, coupler.transform.position) < COUPLING_DISTANCE)
                 {
-                    other = GetCoupler(i, !south);
+                    other = near;
                 }
             }
             if (other == null)

@@ -211,8 +211,9 @@ namespace UnityEngine
             float enter = 0f, leave = float.PositiveInfinity;
             float[] origin = { ray.origin.x, ray.origin.y, ray.origin.z };
             float[] direction = { ray.direction.x, ray.direction.y, ray.direction.z };
-            float[] min = { box.min.x, box.min.y, box.min.z };
-            float[] max = { box.max.x, box.max.y, box.max.z };
+            Vector3 low = box.min, high = box.max;
+            float[] min = { low.x, low.y, low.z };
+            float[] max = { high.x, high.y, high.z };
             for (int i = 0; i < 3; i++)
             {
                 float a = (min[i] - origin[i]) / direction[i];
