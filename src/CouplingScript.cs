@@ -15,8 +15,13 @@ public class CouplingScript : MonoBehaviour
         bool south = coupler == GetCoupler(CS.index, true);
         if (CS.isCoupled)
         {
-            // A south coupler holds the north one of the other vehicle, and the other way round.
+            // A south coupler holds the north one of the other vehicle, and the other way round,
+            // unless one of the two was turned round while coupled.
             GameObject other = GetCoupler(CS.indexOther, !south);
+            if (!other.GetComponent<CouplerScript>().isCoupled || other.GetComponent<CouplerScript>().indexOther != CS.index)
+            {
+                other = GetCoupler(CS.indexOther, south);
+            }
             other.GetComponent<CouplerScript>().isCoupled = false;
             CS.isCoupled = false;
             DestroyJoint(GetBody(coupler), GetBody(other));

@@ -233,10 +233,8 @@ public class TrainMasterScript : MonoBehaviour
         }
         else
         {
-            // The int overload of Random.Range excludes the upper bound, so loc.Count-1 never
-            // selects the last entry; with one entry left this range is empty and always returns
-            // 0.
-            randomIndex = Random.Range(0, loc.Count-1);
+            // The int overload of Random.Range excludes the upper bound, so every entry can be drawn.
+            randomIndex = Random.Range(0, loc.Count);
             cl = loc[randomIndex];
             // The start spot is removed so no later car of this type is placed on it.
             loc.RemoveAt(randomIndex);                     // Remove - its taken. 
@@ -272,7 +270,7 @@ public class TrainMasterScript : MonoBehaviour
         // remaining location of this type is at the start station, this never ends.
         do
         {
-            randomIndex = Random.Range(0, loc.Count-1);
+            randomIndex = Random.Range(0, loc.Count);
             EndCL = loc[randomIndex];
             if (EndCL.station != cl.station)
             {

@@ -75,27 +75,35 @@ public class TrainScript : MonoBehaviour
     {
         Global.Temp.Clear();
         AddEngine();
-        int edge, icar, next;
+        int edge, icar, next, from;
+        CouplerScript onward;
         if (Global.Engine.SCS.isCoupled)
         {
+            from = Global.nCars;
             next = Global.Engine.SCS.indexOther;
             AddCar(next);
-            // Follows the chain from the engine's south coupler through each car's south coupler;
-            // this assumes a coupled car's south end always faces away from the engine.
-            while (Global.Car[next].SCS.isCoupled)
+            // Follows the chain from the engine's south coupler through each car's other end.
+            onward = OnwardCoupler(next, from);
+            while (onward.isCoupled)
             {
-                next = Global.Car[next].SCS.indexOther;
+                from = next;
+                next = onward.indexOther;
                 AddCar(next);
+                onward = OnwardCoupler(next, from);
             }
         }
         if (Global.Engine.NCS.isCoupled)
         {
+            from = Global.nCars;
             next = Global.Engine.NCS.indexOther;
             AddCar(next);
-            while (Global.Car[next].NCS.isCoupled)
+            onward = OnwardCoupler(next, from);
+            while (onward.isCoupled)
             {
-                next = Global.Car[next].NCS.indexOther;
+                from = next;
+                next = onward.indexOther;
                 AddCar(next);
+                onward = OnwardCoupler(next, from);
             }
         }
 
@@ -121,6 +129,19 @@ public class TrainScript : MonoBehaviour
             Global.Temp.RemoveAt(edge);
         }
         DisplayTrain();
+    }
+
+    /// <summary>
+    /// The coupler of car icar that does not hold vehicle from. A car turned round while coupled
+    /// holds the vehicle before it with its south coupler.
+    /// </summary>
+    private CouplerScript OnwardCoupler(int icar, int from)
+    {
+        if (Global.Car[icar].SCS.isCoupled && Global.Car[icar].SCS.indexOther == from)
+        {
+            return Global.Car[icar].NCS;
+        }
+        return Global.Car[icar].SCS;
     }
 
     private void DisplayTrain()

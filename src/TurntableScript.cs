@@ -154,8 +154,8 @@ public class TurntableScript : MonoBehaviour
 
     /// <summary>
     /// Counts coupler ends within TURN_OK_RADIUS of the table centre. A turn is allowed only when
-    /// exactly two ends are inside: both engine ends, or two car ends. Anything more means part of
-    /// another vehicle is on the table.
+    /// exactly two ends are inside: both engine ends, or both ends of one car. Anything else means
+    /// part of another vehicle is on the table.
     /// </summary>
     private void IdleToReady()
     {
@@ -207,7 +207,7 @@ public class TurntableScript : MonoBehaviour
                 }
             }
         }
-        else if (triggers[1].type == enumType.CAR)
+        else if (triggers[1].type == enumType.CAR && triggers[1].iCar == triggers[0].iCar)
         {
             if (Global.Car[trigger.iCar].rb.velocity.magnitude < MAX_VELOCITY)
             {

@@ -205,7 +205,7 @@ public class GameTests
     }
 
     [Fact]
-    public void TurntableTurnsACarAloneOnceAndNothingWithAThirdEnd()
+    public void TurntableTurnsACarAloneOnceAndNothingWithAnotherVehiclesEnd()
     {
         Vector3 centre = new Vector3(280f, Global.RAIL_TOP_Y, 292.9f);
         GameScene scene = Start(5);
@@ -224,6 +224,14 @@ public class GameTests
         Assert.Equal(0, scene.TableAngle(), 3);
         Assert.True(Global.Car[0].south && Global.Car[1].south);
         Assert.False(scene.movement.stopMovement);
+
+        // Two cars meeting on the table, each with one end on it.
+        scene = Start(5);
+        Global.Car[0].rb.position = centre + new Vector3(6f, 0f, 0f);
+        Bring(1, Global.Car[1].northCoupler, Global.Car[0].southCoupler.transform.position);
+        Play(scene, "run 830");
+        Assert.Equal(0, scene.TableAngle(), 3);
+        Assert.True(Global.Car[0].south && Global.Car[1].south);
     }
 
     [Fact]
@@ -277,7 +285,7 @@ public class GameTests
     }
 
     [Fact]
-    public void AssembleTrainOrdersByXWhicheverWayTheEngineFaces()
+    public void AssembleTrainOrdersByXWhicheverWayTheEngineOrACarFaces()
     {
         foreach (int seed in new[] { 5, 13 })
         {
@@ -291,5 +299,21 @@ public class GameTests
             Assert.Equal(Global.enumTrainItemType.ENGINE, Global.Train[1].type);
             Assert.Same(Global.Car[1], Global.Train[2].car);
         }
+
+        // A car turned on the table while coupled to the engine, whose end stands just off it,
+        // holds the engine at its south end.
+        GameScene turned = Start(5);
+        Global.Car[0].rb.position = new Vector3(281.5f, Global.RAIL_TOP_Y, 292.9f);
+        Vector3 shift = Global.Car[0].northCoupler.transform.position + Vector3.right - Global.Engine.southCoupler.transform.position;
+        Global.Engine.locoRB.position += shift;
+        Global.Engine.tenderRB.position += shift;
+        Play(turned, "run 1", "click engine south", "run 830");
+        Assert.False(Global.Car[0].south);
+        Bring(1, Global.Car[1].southCoupler, Global.Engine.northCoupler.transform.position);
+        Play(turned, "click car 1 south");
+        Assert.Equal(new[] { Global.Car[0], null, Global.Car[1] }, Global.Train.Select(t => t.car));
+        Play(turned, "click engine south");
+        Assert.False(Global.Car[0].SCS.isCoupled || Global.Car[0].NCS.isCoupled);
+        Assert.Equal(2, Global.Train.Count);
     }
 }
