@@ -18,11 +18,13 @@ public class CouplingScript : MonoBehaviour
             // A south coupler holds the north one of the other vehicle, and the other way round,
             // unless one of the two was turned round while coupled.
             GameObject other = GetCoupler(CS.indexOther, !south);
-            if (!other.GetComponent<CouplerScript>().isCoupled || other.GetComponent<CouplerScript>().indexOther != CS.index)
+            CouplerScript otherCS = other.GetComponent<CouplerScript>();
+            if (!otherCS.isCoupled || otherCS.indexOther != CS.index)
             {
                 other = GetCoupler(CS.indexOther, south);
+                otherCS = other.GetComponent<CouplerScript>();
             }
-            other.GetComponent<CouplerScript>().isCoupled = false;
+            otherCS.isCoupled = false;
             CS.isCoupled = false;
             DestroyJoint(GetBody(coupler), GetBody(other));
             DestroyJoint(GetBody(other), GetBody(coupler));
