@@ -24,14 +24,12 @@ public class TrainScript : MonoBehaviour
         couplingScript = GetComponent<CouplingScript>();
         // Train holds the sorted consist; Temp is only working space for AssembleTrain.
         Global.Train = new List<Global.classTrainItem>();
-        Global.Train.Clear();
         Global.Temp = new List<Global.classTrainItem>();
-        Global.Temp.Clear();
     }
 
     void Update()
     {
-        if (Global.DoNotRun == true)
+        if (Global.DoNotRun)
         {
             return;
         }

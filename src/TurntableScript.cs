@@ -38,13 +38,12 @@ public class TurntableScript : MonoBehaviour
         rotationQuarterDegree = Quaternion.AngleAxis(0.25f, Vector3.up);
         MS = FindObjectOfType<MovementScript>();
         triggers = new List<strucTrigger>();
-        triggers.Clear();
         State = enumState.IDLE;
     }
 
     void FixedUpdate()
     {
-        if (Global.DoNotRun == true)
+        if (Global.DoNotRun)
         {
             return;
         }
