@@ -131,7 +131,7 @@ public class MovementScript : MonoBehaviour
         WheelClick();
 
         //apply the throttle
-        float throttleMove = (throttleSlider.value * throttleMultiplier[Global.Train.Count]); //when launching, a force is needed equal to the weight of the train so add a bit more for extra movement
+        float throttleMove = throttleSlider.value * throttleMultiplier[Global.Train.Count]; //when launching, a force is needed equal to the weight of the train so add a bit more for extra movement
         //since the speed isn't exact due to physics calcs, just stop trying to throttle if the speed is too much
         if (currentSpeed > MAXIMUM_SPEED)
         {
@@ -148,7 +148,7 @@ public class MovementScript : MonoBehaviour
         }
 
         // Brake force is scaled by train size the same way as the throttle.
-        float brakeMove = brakeSlider.value * (brakeMultiplier[Global.Train.Count]); //to get going, same idea - need more brake power to keep the thing still
+        float brakeMove = brakeSlider.value * brakeMultiplier[Global.Train.Count]; //to get going, same idea - need more brake power to keep the thing still
 
         // When stopMovement is set, the controls are zeroed and no force is applied. The lock is
         // also cleared.
@@ -156,7 +156,7 @@ public class MovementScript : MonoBehaviour
         {
             throttleSlider.value = 0f;
             brakeSlider.value = 0f;
-            Global.Engine.locoRB.AddForceAtPosition((0f) * locoVelocity, forcePos);
+            Global.Engine.locoRB.AddForceAtPosition(0f * locoVelocity, forcePos);
             lockPosition = Vector3.zero;
             return;
         }

@@ -295,6 +295,6 @@ public class TrainMasterScript : MonoBehaviour
     private int GetCarNumber(string name)
     {
         // For example a material named "Box104" gives car number 104.
-        return (int.Parse(name.Substring(name.Length-3)));
+        return int.Parse(name.Substring(name.Length-3));
     }
 }
