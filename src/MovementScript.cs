@@ -96,10 +96,10 @@ public class MovementScript : MonoBehaviour
         speedText.text = ((int)(currentSpeed * MPS_TO_MPH)).ToString(); //speedText is in MPH
 
         // The loco's local right axis points backwards, so forward motion uses -right.
-        Vector3 locoVelocity = Global.Engine.loco.transform.right;
+        Vector3 locoDirection = Global.Engine.loco.transform.right;
         if (Global.Engine.forward)
         {
-            locoVelocity = -locoVelocity;
+            locoDirection = -locoDirection;
         }
 
         //position to apply the force to - up a bit to simulate throttle
@@ -156,7 +156,7 @@ public class MovementScript : MonoBehaviour
         {
             throttleSlider.value = 0f;
             brakeSlider.value = 0f;
-            Global.Engine.locoRB.AddForceAtPosition(0f * locoVelocity, forcePos);
+            Global.Engine.locoRB.AddForceAtPosition(0f * locoDirection, forcePos);
             lockPosition = Vector3.zero;
             return;
         }
@@ -178,12 +178,12 @@ public class MovementScript : MonoBehaviour
 
         // The brake force is flipped to act against the motion when the loco rolls opposite to its
         // set direction.
-        if (Vector3.Dot(currentVelocity, locoVelocity) < 0)
+        if (Vector3.Dot(currentVelocity, locoDirection) < 0)
         {
             brakeMove = -brakeMove;
         }
 
-        Global.Engine.locoRB.AddForceAtPosition((throttleMove - brakeMove) * locoVelocity, forcePos);
+        Global.Engine.locoRB.AddForceAtPosition((throttleMove - brakeMove) * locoDirection, forcePos);
         lockPosition = Vector3.zero;
     }
 

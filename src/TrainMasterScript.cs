@@ -265,7 +265,7 @@ public class TrainMasterScript : MonoBehaviour
 
         // Select a station to end up.
         Global.strucCarLocations EndCL;
-        bool testStation = false;
+        bool otherStation = false;
         // Repeats until the drawn location is at a different station from the start. If every
         // remaining location of this type is at the start station, this never ends.
         do
@@ -274,9 +274,9 @@ public class TrainMasterScript : MonoBehaviour
             EndCL = loc[randomIndex];
             if (EndCL.station != cl.station)
             {
-                testStation = true;
+                otherStation = true;
             }
-        } while (testStation == false);
+        } while (otherStation == false);
         // The destination spot is removed too, so two cars of one type never share a destination
         // location.
         loc.RemoveAt(randomIndex);                     // Remove - its taken. 

@@ -73,7 +73,7 @@ public class TrainScript : MonoBehaviour
     {
         Global.Temp.Clear();
         AddEngine();
-        int edge, icar, next, from;
+        int lowest, i, next, from;
         CouplerScript onward;
         if (Global.Engine.SCS.isCoupled)
         {
@@ -106,7 +106,7 @@ public class TrainScript : MonoBehaviour
         }
 
         // Train must then be sorted into the correct order. 
-        edge = 0;
+        lowest = 0;
         // AddEngine also placed the engine in Train, so Train is cleared here before the sorted
         // items are added; without it the engine would appear twice.
         Global.Train.Clear();
@@ -115,16 +115,16 @@ public class TrainScript : MonoBehaviour
         while (Global.Temp.Count > 0) 
         {
             float min = float.MaxValue;
-            for (icar = 0; icar < Global.Temp.Count; icar++)
+            for (i = 0; i < Global.Temp.Count; i++)
             {
-                if (Global.Temp[icar].southCouplerPos.x < min)
+                if (Global.Temp[i].southCouplerPos.x < min)
                 {
-                    min = Global.Temp[icar].southCouplerPos.x;
-                    edge = icar;
+                    min = Global.Temp[i].southCouplerPos.x;
+                    lowest = i;
                 }
             }
-            Global.Train.Add (Global.Temp[edge]);
-            Global.Temp.RemoveAt(edge);
+            Global.Train.Add (Global.Temp[lowest]);
+            Global.Temp.RemoveAt(lowest);
         }
         DisplayTrain();
     }

@@ -21,7 +21,7 @@ public class TurntableScript : MonoBehaviour
     /// </summary>
     private const int ROTATION_180 = 720; // 180 x 4 is a 180 degree rotation                                
     private float rotationCount;
-    private float locoMass;
+    private float turnedMass;
     enum enumState { IDLE, READY, RUNNING, WAITING }
     enum enumType {ENGINE, CAR};
     private enumState State;
@@ -68,21 +68,20 @@ public class TurntableScript : MonoBehaviour
                 timeCount -= 1;
                 if (timeCount <= 0) // Rotate at end of timeCount
                 {
-                    // The turned body's mass is set to zero during the turn and saved in locoMass,
-                    // which is used for cars as well as the loco, then restored when the turn
-                    // ends.
+                    // The turned body's mass is set to zero during the turn and saved in turnedMass,
+                    // then restored when the turn ends.
                     rotationCount = ROTATION_180;
                     // Play with the mass, mass = angular friction. 
                     if (triggers[0].type == enumType.ENGINE)
                     {
                         // Turntable present unbalanced condition when loco only is on and engine assumes   
                         // strange angles. 
-                        locoMass = Global.Engine.locoRB.mass;
+                        turnedMass = Global.Engine.locoRB.mass;
                         Global.Engine.locoRB.mass = 0; // Temp
                     }
                     else
                     {
-                        locoMass = Global.Car[triggers[0].iCar].rb.mass;
+                        turnedMass = Global.Car[triggers[0].iCar].rb.mass;
                         Global.Car[triggers[0].iCar].rb.mass = 0; // Temp
                     }
                     State = enumState.RUNNING;
@@ -97,7 +96,7 @@ public class TurntableScript : MonoBehaviour
                 {
                     if (triggers[0].type == enumType.ENGINE)
                     {
-                        Global.Engine.locoRB.mass = locoMass;
+                        Global.Engine.locoRB.mass = turnedMass;
                         // The engine's orientation flag flips with the table so its coupler ends
                         // stay correct for TrainScript.
                         Global.Engine.CCsouth = !Global.Engine.CCsouth;
@@ -105,7 +104,7 @@ public class TurntableScript : MonoBehaviour
                     }
                     else 
                     {
-                        Global.Car[triggers[0].iCar].rb.mass = locoMass;
+                        Global.Car[triggers[0].iCar].rb.mass = turnedMass;
                         Global.TurnCar (triggers[0].iCar);
                     }
                     // Movement blocked in SetReady is released only after the turn completes.
