@@ -84,7 +84,7 @@ public class Global : MonoBehaviour
             false, false, 270);
         //2 - home, south, forward
         SetEngineLocation(2,
-            new Vector3(350f, RAIL_TOP_Y, 292.9f), 
+            LocoHomebase, 
             0f, 
             true, true, 270);
         SetEngineLocation(3, 

@@ -13,11 +13,11 @@ public class TrainMasterScript : MonoBehaviour
     public GameObject StockPrefab;
     public GameObject GondolaPrefab;
     public GameObject CombinePrefab;
-    public Material[] boxMaterial = new Material[4];
-    public Material[] flatMaterial = new Material[4];
-    public Material[] gondolaMaterial = new Material[3];
-    public Material[] stockMaterial = new Material[3];
-    public Material[] combineMaterial = new Material[1];
+    public Material[] boxMaterial = new Material[MAX_BOXES];
+    public Material[] flatMaterial = new Material[MAX_FLATS];
+    public Material[] gondolaMaterial = new Material[MAX_GONDOLAS];
+    public Material[] stockMaterial = new Material[MAX_STOCKS];
+    public Material[] combineMaterial = new Material[MAX_COMBINES];
     private int numberBoxMaterial;
     private int numberFlatMaterial;
     private int numberGondolaMaterial; 
@@ -43,7 +43,7 @@ public class TrainMasterScript : MonoBehaviour
     private List <Global.strucCarLocations> gondolaLocations = new List<Global.strucCarLocations>();
     private List <Global.strucCarLocations> stockLocations = new List<Global.strucCarLocations>();
     private List <Global.strucCarLocations> combineLocations = new List<Global.strucCarLocations>();
-    public Text[] carOrder = new Text[6];
+    public Text[] carOrder = new Text[Global.MAX_CARS];
     public Dropdown dropdown;
     private MovementScript MS;
 
